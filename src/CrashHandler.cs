@@ -1,0 +1,35 @@
+using UnityEngine;
+
+/// <summary>
+/// Pauses the editor on logged exceptions; in a build, quits when CrashOnException is set.
+/// </summary>
+public class CrashHandler : MonoBehaviour
+{
+    /// <summary>
+    /// Static, so it applies to every handler and may be set before Start.
+    /// </summary>
+    public static bool CrashOnException = false;
+
+    void Start()
+    {
+        // Never unsubscribed, so each instance adds another handler that stays after it is
+        // destroyed.
+        Application.logMessageReceived += OnLogException;
+    }
+
+    private static void OnLogException(string _message, string _stackTrace, LogType _logType)
+    {
+        if (_logType == LogType.Exception)
+        {
+            if (Application.isEditor)
+            {
+                // Pauses play mode at the frame the exception was logged.
+                Debug.Break();
+            }
+            else if (CrashOnException)
+            {
+                Application.Quit();
+            }
+        }
+    }
+}

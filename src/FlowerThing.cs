@@ -1,0 +1,6 @@
+/// <summary>
+/// Flower kind of Thing, dropped by ThingCreator at ground height with no rotation.
+/// </summary>
+public class FlowerThing : Thing
+{
+}

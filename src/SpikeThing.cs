@@ -1,0 +1,6 @@
+/// <summary>
+/// Spike kind of Thing, with no behaviour beyond its base.
+/// </summary>
+public class SpikeThing : Thing
+{
+}
