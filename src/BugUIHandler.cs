@@ -31,7 +31,7 @@ public class BugUIHandler : MonoBehaviour
     {
         Bug = bug;
         Label.text = Bug != null ? 
-            Bug.Type + (Bug.Trait != BugTraits.NONE ? " " + Bug.Trait : "") : 
+            Bug.Type + (Bug.Trait != EThingTrait.Create ? " " + Bug.Trait : "") : 
             "No Active Bugs";
         ValueSlider.value = Bug != null ? Bug.CurrentSettingValue : 0;
         Ignore.isOn = Bug != null ? Bug.Ignore : false;

@@ -1,6 +1,5 @@
 using InControl;
 using UnityEngine;
-using Jetpack;
 
 public class PlayerStandby : PlayerState
 {

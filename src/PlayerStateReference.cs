@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-public enum EPlayerState { Standby, Neutral, Dashing, DashCooldown, Dead, Stunned, Bumped }
+public enum EPlayerState { Standby, Neutral, Dashing, DashCooldown, Dead, Stunned, Bumped, Crouching }
 /// <summary>
 /// Lookup from a state's name to the enum value. Keys are exact, case-sensitive enum names such as
 /// "DashCooldown". An unknown name throws KeyNotFoundException.
