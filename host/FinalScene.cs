@@ -142,7 +142,7 @@ public static class FinalScene
             motion.DeathSound = Sound("death");
             motion.HurtSound = Sound("hurt");
             motion.CrouchSound = Sound("crouch");
-            Add<EyeController>(Obj("Eyes", x + 0.1f, -3.3f, go.transform), e =>
+            motion.EyeController = Add<EyeController>(Obj("Eyes", x + 0.1f, -3.3f, go.transform), e =>
             {
                 e.Eyes = Add<SpriteRenderer>(e.gameObject);
                 e.EyesNormal = Sprite("eyes_normal");

@@ -23,6 +23,8 @@ public class EyeController : MonoBehaviour
 
     public void StartBlinking()
     {
+        StopBlinking();
+        _blinkRoutine = StartCoroutine(BlinkRoutine());
     }
 
     public void StopBlinking()
@@ -49,7 +51,6 @@ public class EyeController : MonoBehaviour
         {
             case EPlayerState.Neutral:
                 Eyes.sprite = EyesNormal;
-                // StartBlinking is empty, so Neutral sets the sprite without blinking.
                 StartBlinking();
 
                 break;
@@ -95,13 +96,14 @@ public class EyeController : MonoBehaviour
     }
 
     /// <summary>
-    /// Only stops a running shift; no new shift is started here.
+    /// Stops a running shift and starts one toward the side the fighter now faces.
     /// </summary>
     public void ShiftEyes(bool facingRight)
     {
         if(_shiftEyesRoutine != null){
             StopCoroutine(_shiftEyesRoutine);
         }
+        _shiftEyesRoutine = StartCoroutine(ShiftEyes(facingRight ? EyesRightX : EyesLeftX));
 
     }
 

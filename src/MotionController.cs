@@ -90,6 +90,7 @@ public class MotionController : MonoBehaviour, IBumpable
         set
         {
             _facingRight = value;
+            EyeController.ShiftEyes(value);
         }
     }
     private bool _defaultRight;
@@ -128,6 +129,7 @@ public class MotionController : MonoBehaviour, IBumpable
     private PlayerState _currState;
 
     public SpriteRenderer Renderer;
+    public EyeController EyeController;
     public GameEvent PlayerDeathEvent;
 
     private const string DashRoutineTag = "Dash";
@@ -275,6 +277,7 @@ public class MotionController : MonoBehaviour, IBumpable
       
         _currState = _playerStates[toState];
         _currState.Enter();
+        EyeController.SetEyes(toState);
     }
 
     public void ResetMotionController(EPlayerState startState)
@@ -445,6 +448,7 @@ public class MotionController : MonoBehaviour, IBumpable
 
     public void Dash(Vector2 direction)
     {
+        PerformDash(direction);
     }
 
     void PerformDash(Vector2 dir)
@@ -800,6 +804,7 @@ public class MotionController : MonoBehaviour, IBumpable
     {
         PlaySound(CrouchSound);
         _crouching = crouching;
+        EyeController.SetEyes(crouching ? EPlayerState.Crouching : _currState.Type);
     }
 
     private void BumpedByDeath(Vector3 otherPos)
