@@ -107,6 +107,7 @@ public static class FinalScene
                 c.RaysByOffset = new[] { new Vector2(-0.35f, -0.5f), new Vector2(0.35f, -0.5f) };
                 c.MyCollider = box;
             });
+            Add<BodyCheck>(go, b => { b.Box = new Rect(-0.4f, -0.5f, 0.8f, 1); b.Direction = Vector2.right; b.Distance = 1; b.mask = -1; });
             var controller = Add<PlayerController>(go);
             var motion = Add<MotionController>(go);
             controller.Player = player;
@@ -142,7 +143,7 @@ public static class FinalScene
             motion.DeathSound = Sound("death");
             motion.HurtSound = Sound("hurt");
             motion.CrouchSound = Sound("crouch");
-            motion.EyeController = Add<EyeController>(Obj("Eyes", x + 0.1f, -3.3f, go.transform), e =>
+            motion.EyeController = Add<EyeController>(Obj("Eyes", x - 0.1f, -3.3f, go.transform), e =>
             {
                 e.Eyes = Add<SpriteRenderer>(e.gameObject);
                 e.EyesNormal = Sprite("eyes_normal");
