@@ -39,7 +39,7 @@ public class BugQueueManager : MonoBehaviour
             {
             bug.RandomizeBugSeverity();
             ActiveBugs.Add(bug);
-            UpdateActiveBug();
+            GetCurrentBug();
             }
         }
 
