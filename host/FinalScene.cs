@@ -104,10 +104,10 @@ public static class FinalScene
             var check = Add<CollisionCheck>(go, c =>
             {
                 c.dist = 0.1f;
-                c.RaysByOffset = new[] { new Vector2(-0.35f, -0.5f), new Vector2(0.35f, -0.5f) };
+                c.RaysByOffset = new[] { new Vector2(-0.35f, -0.55f), new Vector2(0.35f, -0.55f) };
                 c.MyCollider = box;
             });
-            Add<BodyCheck>(go, b => { b.Box = new Rect(-0.4f, -0.5f, 0.8f, 1); b.Direction = Vector2.right; b.Distance = 1; b.mask = -1; });
+            Add<BodyCheck>(go, b => { b.Box = new Rect(0.45f, -0.4f, 0.5f, 0.8f); b.Direction = Vector2.right; b.Distance = 1; b.mask = -1; });
             var controller = Add<PlayerController>(go);
             var motion = Add<MotionController>(go);
             controller.Player = player;
