@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using InControl;
 using UnityEngine;
 using Xunit;
@@ -36,7 +37,13 @@ public class FighterTests : GameTest
         Hold(KeyCode.A, 0.2f);
         Assert.True(_player.Renderer.flipX);
         Assert.Equal(-0.1f, EyesX, 2);
-        Run(1);
+        var seen = new System.Collections.Generic.HashSet<string>();
+        for (int i = 0; i < 180; i++)
+        {
+            Engine.Step();
+            seen.Add(EyesSprite);
+        }
+        Assert.Equal(new[] { "eyes_blinking", "eyes_normal" }, seen.OrderBy(n => n));
 
         Input.Press(KeyCode.S);
         Run(0.2f);

@@ -32,7 +32,7 @@ public class ThingTests : GameTest
         _manager.ClearAllThings();
         Run(0.1f);
         Assert.Empty(_manager.Things);
-        Assert.Empty(Engine.Live().Where(g => g.GetComponent<Thing>() != null));
+        Assert.DoesNotContain(Engine.Live(), g => g.GetComponent<Thing>() != null);
     }
 
     [Fact]
