@@ -339,9 +339,12 @@ public static class FinalScene
         c.ImageToColorShift = Add<Image>(Obj(name + "Fill", 0, y, c.transform));
     });
 
+    /// <summary>The sound of that key, made on first use.</summary>
     static SoundScriptable Sound(string key, bool loop = false, string[] variations = null)
     {
-        var sound = ScriptableObject.CreateInstance<SoundScriptable>();
+        var sound = _sounds.Find(s => s.Key == key);
+        if (sound != null) return sound;
+        sound = ScriptableObject.CreateInstance<SoundScriptable>();
         sound.name = sound.Key = key;
         sound.Path = "Sounds/" + key;
         sound.Info.Loop = loop;

@@ -71,7 +71,8 @@ public class BugQueueManager : MonoBehaviour
             {
             ActiveBugs.Remove(_currentBug);
             ClosedBugs.Add(_currentBug);
-            _currentBug = ActiveBugs.Count > 0 ? ActiveBugs[0] : null;
+            _currentBug = null;
+            GetCurrentBug();
             }
         }
 

@@ -64,17 +64,13 @@ public class FighterTests : GameTest
         Input.Release(KeyCode.Space);
         Run(0.5f);
 
-        Input.Press(KeyCode.Space);
-        Run(0.05f);
-        Input.Release(KeyCode.Space);
+        Hold(KeyCode.Space, 0.05f);
         Engine.Step();
         Assert.Equal(5, _body.velocity.y, 1);
         float hop = Peak(0.8f);
         Assert.True(hop - ground < (full - ground) / 2);
 
-        Input.Press(KeyCode.Space);
-        Run(0.05f);
-        Input.Release(KeyCode.Space);
+        Hold(KeyCode.Space, 0.05f);
         Run(0.1f);
         Input.Press(KeyCode.Space);
         Engine.Step();

@@ -51,6 +51,13 @@ public class MetaGameTests : GameTest
         Assert.False(bug.Ignore);
         Assert.NotEqual(bug, _queue.GetCurrentBug());
         Assert.Empty(_queue.ClosedBugs);
+
+        Tap(KeyCode.DownArrow);
+        Assert.Equal(bug, _queue.GetCurrentBug());
+        Tap(KeyCode.LeftArrow);
+        Tap(KeyCode.UpArrow);
+        Tap(KeyCode.DownArrow);
+        Assert.Equal(value, bug.CurrentSettingValue);
     }
 
     [Fact]
