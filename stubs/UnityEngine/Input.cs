@@ -38,7 +38,6 @@ namespace UnityEngine
 
         public static bool GetKey(KeyCode key) => held.Contains(key);
         public static bool GetKeyDown(KeyCode key) => held.Contains(key) && !last.Contains(key);
-        public static bool GetKeyUp(KeyCode key) => !held.Contains(key) && last.Contains(key);
 
         /// <summary>Unity's default axes: Vertical is the up/down arrows and W/S, Horizontal the left/right arrows and A/D.</summary>
         public static float GetAxis(string axisName)

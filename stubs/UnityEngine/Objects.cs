@@ -18,7 +18,6 @@ namespace UnityEngine
             return aNull || bNull ? aNull && bNull : ReferenceEquals(a, b);
         }
         public static bool operator !=(Object a, Object b) => !(a == b);
-        public static implicit operator bool(Object o) => o != null;
         public override string ToString() => name;
 
         public static void Destroy(Object obj) => Engine.Destroy(obj);
@@ -110,7 +109,6 @@ namespace UnityEngine
     {
         public Coroutine StartCoroutine(IEnumerator routine) => Engine.StartCoroutine(this, routine);
         public void StopCoroutine(Coroutine routine) => Engine.StopCoroutine(routine);
-        public void StopAllCoroutines() => Engine.StopCoroutines(this);
     }
 
     public class ScriptableObject : Object
@@ -133,7 +131,6 @@ namespace UnityEngine
         public Vector3 localScale = Vector3.one;
 
         public int childCount => children.Count;
-        public Transform GetChild(int i) => children[i];
 
         /// <summary>Setting the parent keeps the world position, as Unity does.</summary>
         public Transform parent

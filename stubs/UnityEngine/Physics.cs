@@ -12,7 +12,6 @@ namespace UnityEngine
     {
         public Vector2 velocity;
         public float gravityScale = 1;
-        public float mass = 1;
         public RigidbodyConstraints2D constraints;
         internal Vector2 force;
 
@@ -75,7 +74,6 @@ namespace UnityEngine
     public class Collision2D
     {
         public Collider2D collider;
-        public Rigidbody2D rigidbody;
         public ContactPoint2D[] contacts;
         public Vector2 relativeVelocity;
         public GameObject gameObject => collider.gameObject;
@@ -85,7 +83,6 @@ namespace UnityEngine
     public struct RaycastHit2D
     {
         public Collider2D collider;
-        public Vector2 point;
         public float distance;
     }
 
@@ -103,7 +100,7 @@ namespace UnityEngine
             foreach (var b in bodies)
             {
                 if (!b.Frozen(RigidbodyConstraints2D.FreezePosition))
-                    b.velocity += (gravity * b.gravityScale + b.force / b.mass) * dt;
+                    b.velocity += (gravity * b.gravityScale + b.force) * dt;
                 b.force = Vector2.zero;
                 if (b.Frozen(RigidbodyConstraints2D.FreezePositionX)) b.velocity.x = 0;
                 if (b.Frozen(RigidbodyConstraints2D.FreezePositionY)) b.velocity.y = 0;
@@ -218,7 +215,7 @@ namespace UnityEngine
                 points = new[] { new ContactPoint2D { point = new Vector2(x, y0) }, new ContactPoint2D { point = new Vector2(x, y1) } };
             }
             Vector2 Velocity(Collider2D c) => c.attachedRigidbody is Rigidbody2D r ? (before.TryGetValue(r, out var v) ? v : r.velocity) : Vector2.zero;
-            return new Collision2D { collider = other, rigidbody = other.attachedRigidbody, contacts = points, relativeVelocity = Velocity(other) - Velocity(self) };
+            return new Collision2D { collider = other, contacts = points, relativeVelocity = Velocity(other) - Velocity(self) };
         }
 
         public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance = float.PositiveInfinity, int layerMask = -1)
@@ -245,7 +242,7 @@ namespace UnityEngine
                     enter = Math.Max(enter, Math.Min(t0, t1));
                     exit = Math.Min(exit, Math.Max(t0, t1));
                 }
-                if (!miss && enter <= exit) hits.Add(new RaycastHit2D { collider = c, distance = enter, point = origin + dir * enter });
+                if (!miss && enter <= exit) hits.Add(new RaycastHit2D { collider = c, distance = enter });
             }
             return hits.OrderBy(h => h.distance).ToArray();
         }
