@@ -10,12 +10,10 @@ public class FighterTests : GameTest
     Rigidbody2D _body;
 
     /// <summary>The scene with the player alone: the rival is switched off and Space only jumps.</summary>
-    void LoadAlone(InputDevice pad = null)
+    void LoadAlone()
     {
-        Load(pad);
-        Find<MotionController>("Rival").gameObject.SetActive(false);
+        _player = LoadAlone(null);
         Find<ThingManager>().Debug = false;
-        _player = Find<MotionController>("Player");
         _body = _player.GetComponent<Rigidbody2D>();
         Run(0.5f);
     }
@@ -190,9 +188,7 @@ public class FighterTests : GameTest
     public void PadMovesJumpsConfirmsAndRumbles()
     {
         var pad = new InputDevice("Pad");
-        Load(pad);
-        _player = Find<MotionController>("Player");
-        Find<MotionController>("Rival").gameObject.SetActive(false);
+        _player = LoadAlone(pad);
         Run(0.5f);
         pad.Action1.Set(1);
         Run(0.05f);

@@ -47,6 +47,14 @@ public abstract class GameTest : IDisposable
         Engine.Load(FinalScene.Name);
     }
 
+    /// <summary>The scene with the rival switched off, so that the player acts alone; returns the player.</summary>
+    protected static MotionController LoadAlone(InputDevice pad = null)
+    {
+        Load(pad);
+        Find<MotionController>("Rival").gameObject.SetActive(false);
+        return Find<MotionController>("Player");
+    }
+
     protected static T Find<T>(string name = null) => Engine.Live().Where(g => name == null || g.name == name)
         .Select(g => g.GetComponent<T>()).First(c => c != null);
 

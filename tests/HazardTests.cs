@@ -8,9 +8,7 @@ public class HazardTests : GameTest
 
     void LoadAlone()
     {
-        Load();
-        Find<MotionController>("Rival").gameObject.SetActive(false);
-        _player = Find<Transform>("Player");
+        _player = LoadAlone(null).transform;
         _screen = Find<SpriteRenderer>("CrashScreen");
     }
 

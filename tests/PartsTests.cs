@@ -9,9 +9,7 @@ public class PartsTests : GameTest
 
     void LoadAlone()
     {
-        Load();
-        Find<MotionController>("Rival").gameObject.SetActive(false);
-        _player = Find<MotionController>("Player");
+        _player = LoadAlone(null);
         Run(0.5f);
     }
 
