@@ -94,8 +94,9 @@ namespace UnityEngine
 
         internal static void Step(float dt)
         {
-            var colliders = Engine.Live().SelectMany(g => g.components).OfType<Collider2D>().Where(c => c.Active).ToList();
-            var bodies = Engine.Live().SelectMany(g => g.components).OfType<Rigidbody2D>().Where(b => !b.destroyed).ToList();
+            var components = Engine.Live().SelectMany(g => g.components).ToList();
+            var colliders = components.OfType<Collider2D>().Where(c => c.Active).ToList();
+            var bodies = components.OfType<Rigidbody2D>().Where(b => !b.destroyed).ToList();
             var before = new Dictionary<Rigidbody2D, Vector2>();
             foreach (var b in bodies)
             {
