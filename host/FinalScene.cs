@@ -38,7 +38,7 @@ public static class FinalScene
         var legSprites = new List<Sprite> { Sprite("leg_thin"), Sprite("leg_hoof") };
         var eye = Add<ThingEye>(Obj("ThingEye", 0, 0), e => e.Renderer = Add<SpriteRenderer>(e.gameObject));
         var leg = Add<ThingPart>(Obj("ThingLeg", 0, 0), l => l.Renderer = Add<SpriteRenderer>(l.gameObject));
-        var destroyFX = Add<ParticleSystem>(Obj("DestroyFX", 0, 0));
+        var destroyFX = Add<ParticleSystem>(Obj("DestroyFX", 0, 0), p => p.playOnAwake = true);
         Add<DestroyOnTimer>(destroyFX.gameObject, d => d.DestroyAfterTime = 0.5f);
         Engine.Prefab(eye.gameObject);
         Engine.Prefab(leg.gameObject);
@@ -84,9 +84,10 @@ public static class FinalScene
         var bumpFX = Obj("BumpFX", 0, 0);
         Add<HitEffect>(bumpFX, h => h.CrossTransform = Obj("Cross", 0, 0, bumpFX.transform).transform);
         Add<DestroyOnTimer>(bumpFX, d => d.DestroyAfterTime = 0.3f);
-        var collisionFX = Add<ParticleSystem>(Obj("CollisionFX", 0, 0)).gameObject;
+        var collisionFX = Add<ParticleSystem>(Obj("CollisionFX", 0, 0), p => p.playOnAwake = true).gameObject;
         Add<DestroyOnTimer>(collisionFX);
-        var deathEffect = Add<ParticleSystem>(Obj("DeathEffect", 0, 0));
+        var deathEffect = Add<ParticleSystem>(Obj("DeathEffect", 0, 0), p => { p.playOnAwake = p.sendCollisionMessages = true; p.reach = 2.5f; });
+        deathEffect.tag = "DeathBump";
         Add<DestroyOnTimer>(deathEffect.gameObject, d => d.DestroyAfterTime = 1f);
         Engine.Prefab(bumpFX);
         Engine.Prefab(collisionFX);

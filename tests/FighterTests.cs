@@ -137,21 +137,34 @@ public class FighterTests : GameTest
     }
 
     [Fact]
-    public void DeathBumpKnocksBackThenStunsThenFrees()
+    public void ADeathOnTheSpikeKnocksTheRivalAwayThenStunsThenFrees()
     {
-        LoadAlone();
-        var particle = new GameObject("Particle") { tag = "DeathBump" };
-        particle.transform.position = _player.transform.position + new Vector3(1, 0, 0);
-        _player.SendMessage("OnParticleCollision", particle);
-        Assert.Equal(EPlayerState.Bumped, State(_player));
-        Assert.True(_body.velocity.x < 0);
-        Assert.Equal("eyes_bumped", EyesSprite);
+        Load();
+        _player = Find<MotionController>("Player");
+        var rival = Find<MotionController>("Rival");
+        var body = rival.GetComponent<Rigidbody2D>();
+        rival.IsAI = false;
+        Run(0.5f);
+        Tap(KeyCode.Return);
+        _player.PlayerController.Health = 1;
+        _player.transform.position = new Vector3(-5.5f, -3.5f, 0);
+        rival.transform.position = new Vector3(-4, -3.5f, 0);
+        Input.Press(KeyCode.A);
+        for (int i = 0; i < 60 && State(_player) != EPlayerState.Dead; i++) Engine.Step();
+        Input.Release(KeyCode.A);
+        Run(0.05f);
+        Assert.Equal(EPlayerState.Dead, State(_player));
+        Assert.Equal(EPlayerState.Bumped, State(rival));
+        Assert.True(body.velocity.x > 5);
+        Assert.Equal("eyes_bumped", rival.EyeController.Eyes.sprite.name);
         Run(0.3f);
-        Assert.Equal(EPlayerState.Stunned, State(_player));
-        Hold(KeyCode.D, 0.2f);
-        Assert.InRange(_body.velocity.x, 2.5f, 3);
+        Assert.Equal(EPlayerState.Stunned, State(rival));
+        Assert.Equal("eyes_stunned", rival.EyeController.Eyes.sprite.name);
+        Assert.True(rival.StunnedFX.isPlaying);
+        Hold(KeyCode.LeftArrow, 0.2f);
+        Assert.InRange(body.velocity.x, -3, -2.5f);
         Run(1);
-        Assert.Equal(EPlayerState.Neutral, State(_player));
+        Assert.Equal(EPlayerState.Neutral, State(rival));
     }
 
     [Fact]

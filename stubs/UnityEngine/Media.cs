@@ -107,11 +107,18 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>Plays no particles; it only knows whether it is playing.</summary>
+    /// <summary>Draws no particles; it knows whether it is playing, and its collision messages reach the colliders around it.</summary>
     public class ParticleSystem : Component
     {
+        /// <summary>Set by the scene: Unity's play-on-awake.</summary>
+        public bool playOnAwake;
+        /// <summary>Set by the scene: Unity's collision messages, each collider within reach (speed times lifetime) met once a play.</summary>
+        public bool sendCollisionMessages;
+        public float reach;
+        internal bool collisionsPending;
+
         public bool isPlaying { get; private set; }
-        public void Play() => isPlaying = true;
+        public void Play() { isPlaying = true; collisionsPending = sendCollisionMessages; }
         public void Stop() => isPlaying = false;
         public void Clear() { }
     }

@@ -97,6 +97,12 @@ namespace UnityEngine
             var components = Engine.Live().SelectMany(g => g.components).ToList();
             var colliders = components.OfType<Collider2D>().Where(c => c.Active).ToList();
             var bodies = components.OfType<Rigidbody2D>().Where(b => !b.destroyed).ToList();
+            foreach (var p in components.OfType<ParticleSystem>().Where(p => p.collisionsPending && !p.destroyed))
+            {
+                p.collisionsPending = false;
+                foreach (var c in colliders.Where(c => c.gameObject != p.gameObject && !c.isTrigger && Distance(c, p.transform.position) <= p.reach))
+                    Engine.Send(c.gameObject, "OnParticleCollision", p.gameObject);
+            }
             var before = new Dictionary<Rigidbody2D, Vector2>();
             foreach (var b in bodies)
             {
@@ -145,6 +151,12 @@ namespace UnityEngine
             var (amin, amax) = a.Box;
             var (bmin, bmax) = b.Box;
             return (Math.Min(amax.x, bmax.x) - Math.Max(amin.x, bmin.x), Math.Min(amax.y, bmax.y) - Math.Max(amin.y, bmin.y));
+        }
+
+        static float Distance(Collider2D c, Vector2 point)
+        {
+            var (min, max) = c.Box;
+            return (point - new Vector2(Mathf.Clamp(point.x, min.x, max.x), Mathf.Clamp(point.y, min.y, max.y))).magnitude;
         }
 
         static bool Moves(Rigidbody2D body) => body != null && !body.Frozen(RigidbodyConstraints2D.FreezePosition);
