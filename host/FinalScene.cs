@@ -77,7 +77,7 @@ public static class FinalScene
             };
             c.ThingParent = things;
             c.MetaGameCamera = camera;
-            c.Ground = ground;
+            c.Ground = Obj("GroundSurface", 0, -4, ground).transform;
         });
 
         // Effects shared by the fighters.

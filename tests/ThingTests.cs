@@ -22,9 +22,10 @@ public class ThingTests : GameTest
         var sheep = _manager.Things.OfType<SheepThing>().Single();
         var flower = _manager.Things.OfType<FlowerThing>().Single();
         Assert.True(sheep.transform.position.y > 5);
-        Assert.Equal(-4.5f, flower.transform.position.y);
+        Assert.Equal(-4f, flower.transform.position.y);
         Run(3.1f);
         Assert.Equal(2, _manager.Things.OfType<SheepThing>().Count());
+        Assert.Equal(-3.6f, flower.transform.position.y, 1);
         Run(7);
         Assert.True(sheep == null);
         Assert.True(flower == null);
