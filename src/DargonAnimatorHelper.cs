@@ -43,9 +43,10 @@ public class DargonAnimatorHelper : MonoBehaviour
         DargonAnimator.SetTrigger("Hide");
         FireParticles.Stop();
         FireParticles.Clear();
-        // Restarts the entry countdown, so every reset leads to another entrance after
-        // SecondsUntilDargonEnters.
-        StartCoroutine(WaitUntilDargonEnters());
+        // Ends the pending entry countdown and fire, then restarts the entry countdown, so every
+        // reset leads to one entrance after SecondsUntilDargonEnters.
+        StopAllCoroutines();
+        WaitUntilEnterCoroutine = StartCoroutine(WaitUntilDargonEnters());
         }
 
     //Event Called at complete of Enter animation

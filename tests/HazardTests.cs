@@ -9,6 +9,7 @@ public class HazardTests : GameTest
     void LoadAlone()
     {
         _player = LoadAlone(null).transform;
+        Find<BugInterfaceController>().gameObject.SetActive(false);
         _screen = Find<SpriteRenderer>("CrashScreen");
     }
 
@@ -46,6 +47,24 @@ public class HazardTests : GameTest
         Assert.Equal("Hide", dragon.DargonAnimator.lastTrigger);
         Run(10);
         Assert.Equal("Enter", dragon.DargonAnimator.lastTrigger);
+    }
+
+    [Fact]
+    public void ResetsInARowLeadToOneEntranceAndAResetEndsAPendingFire()
+    {
+        LoadAlone();
+        var dragon = Find<DargonAnimatorHelper>();
+        Tap(KeyCode.O);
+        Run(0.5f);
+        Tap(KeyCode.P);
+        Run(12.2f);
+        Assert.Equal(1, Count("sound: Sounds/dragon_roar"));
+        Assert.Equal("Enter", dragon.DargonAnimator.lastTrigger);
+        Tap(KeyCode.P);
+        Run(3);
+        Assert.DoesNotContain("sound: Sounds/fire", Output.ToString());
+        Assert.False(dragon.FireParticles.isPlaying);
+        Assert.False(dragon.GetComponentInChildren<BoxCollider2D>().enabled);
     }
 
     [Theory]
