@@ -9,12 +9,11 @@ public class FighterTests : GameTest
     MotionController _player;
     Rigidbody2D _body;
 
-    /// <summary>The scene with the player alone: the rival and the meta game's things are switched off, and Space only jumps.</summary>
+    /// <summary>The scene with the player alone: the rival and the meta game's things are switched off (see GameTest), and Space only jumps.</summary>
     void LoadAlone()
     {
         _player = LoadAlone(null);
         Find<ThingManager>().Debug = false;
-        Find<BugInterfaceController>().gameObject.SetActive(false);
         _body = _player.GetComponent<Rigidbody2D>();
         Run(0.5f);
     }

@@ -47,11 +47,12 @@ public abstract class GameTest : IDisposable
         Engine.Load(FinalScene.Name);
     }
 
-    /// <summary>The scene with the rival switched off, so that the player acts alone; returns the player.</summary>
+    /// <summary>The scene with the rival and the meta game's things switched off, so that the player acts alone; returns the player.</summary>
     protected static MotionController LoadAlone(InputDevice pad = null)
     {
         Load(pad);
         Find<MotionController>("Rival").gameObject.SetActive(false);
+        Find<BugInterfaceController>().gameObject.SetActive(false);
         return Find<MotionController>("Player");
     }
 

@@ -9,7 +9,6 @@ public class HazardTests : GameTest
     void LoadAlone()
     {
         _player = LoadAlone(null).transform;
-        Find<BugInterfaceController>().gameObject.SetActive(false);
         _screen = Find<SpriteRenderer>("CrashScreen");
     }
 
