@@ -63,9 +63,7 @@ public class DargonAnimatorHelper : MonoBehaviour
 
     IEnumerator WaitUntilFire()
         {
-        // This first wait uses SecondsUntilDargonKill, not SecondsUntilDargonFire, so fire starts
-        // one kill delay after entry and the plane enables after a second one.
-        yield return new WaitForSeconds(SecondsUntilDargonKill);
+        yield return new WaitForSeconds(SecondsUntilDargonFire);
 
         FireParticles.Play();
         AudioManager.Instance.Play(FireSound, out _fireSound);

@@ -404,8 +404,7 @@ public class MotionController : MonoBehaviour, IBumpable
         JumpFX.Play();
         PlaySound(JumpSound);
 
-        // Adds the current horizontal velocity a second time along with the jump force.
-        Velocity += new Vector2(Velocity.x, Stats.JumpForceMax);
+        Velocity = new Vector2(Velocity.x, Stats.JumpForceMax);
 
         Animator.SetTrigger("Jump");
     }

@@ -39,9 +39,8 @@ public static class MotionUtil
         float y = Normalize(normalizedDirection.y);
 
         if((x != 0 && y != 0) && normalizeDiagonal){
-            // Uses the sign of x for both axes, so (-1,-1) gives (-0.7071,-0.7071) but (-1,1)
-            // gives (-0.7071,-0.7071) as well.
-            x = y = NormalizeDiagonal(x);
+            x = NormalizeDiagonal(x);
+            y = NormalizeDiagonal(y);
         }
 
         return new Vector2(x, y);

@@ -52,11 +52,18 @@ public class FighterTests : GameTest
     }
 
     [Fact]
-    public void JumpsOnlyFromTheGroundAndAShortPressHops()
+    public void AJumpKeepsTheRunSpeedJumpsOnlyFromTheGroundAndAShortPressHops()
     {
         LoadAlone();
         float ground = _player.transform.position.y;
+        Input.Press(KeyCode.A);
+        Run(0.2f);
+        float runSpeed = _body.velocity.x;
+        Input.Release(KeyCode.A);
         Input.Press(KeyCode.Space);
+        Engine.Step();
+        Assert.True(_body.velocity.y > 5);
+        Assert.Equal(runSpeed, _body.velocity.x, 1);
         float full = Peak(0.8f);
         Assert.Equal("Land", _player.Animator.lastTrigger);
         Input.Release(KeyCode.Space);

@@ -29,11 +29,13 @@ public class HazardTests : GameTest
         Run(0.5f);
         Assert.Contains("sound: Sounds/dragon_roar", Output.ToString());
         Assert.False(dragon.FireParticles.isPlaying);
-        Run(2);
+        Run(1.5f);
         Assert.True(dragon.FireParticles.isPlaying);
         Assert.Contains("sound: Sounds/fire", Output.ToString());
         Assert.False(killPlane.enabled);
-        Run(1.5f);
+        Run(1.3f);
+        Assert.False(killPlane.enabled);
+        Run(0.2f);
         Assert.True(killPlane.enabled);
         Assert.Equal("death_screen", _screen.sprite.name);
 
@@ -56,11 +58,11 @@ public class HazardTests : GameTest
         Tap(KeyCode.O);
         Run(0.5f);
         Tap(KeyCode.P);
-        Run(12.2f);
-        Assert.Equal(1, Count("sound: Sounds/dragon_roar"));
+        Run(11.7f);
         Assert.Equal("Enter", dragon.DargonAnimator.lastTrigger);
         Tap(KeyCode.P);
         Run(3);
+        Assert.Equal(1, Count("sound: Sounds/dragon_roar"));
         Assert.DoesNotContain("sound: Sounds/fire", Output.ToString());
         Assert.False(dragon.FireParticles.isPlaying);
         Assert.False(dragon.GetComponentInChildren<BoxCollider2D>().enabled);

@@ -23,10 +23,10 @@ public class RuleTests : GameTest
     }
 
     [Fact]
-    public void SixWayTakesTheFacingForNoXAndTheSignOfXOnDiagonals()
+    public void SixWayTakesTheFacingForNoXAndEachAxisItsOwnSignOnDiagonals()
     {
         Same(new Vector2(0.7071f, 0.7071f), MotionUtil.SixWayNormalized(new Vector2(0, 1), true));
-        Same(new Vector2(-0.7071f, -0.7071f), MotionUtil.SixWayNormalized(new Vector2(-0.5f, 0.5f), true));
+        Same(new Vector2(-0.7071f, 0.7071f), MotionUtil.SixWayNormalized(new Vector2(-0.5f, 0.5f), true));
         Same(new Vector2(-1, 1), MotionUtil.SixWayNormalized(new Vector2(0, 1), false, false));
         Same(new Vector2(1, 0), MotionUtil.SixWayNormalized(new Vector2(1, 0), false));
     }
