@@ -242,7 +242,7 @@ public static class FinalScene
             d.SecondsUntilDargonEnters = 10f;
             d.SecondsUntilDargonFire = 1f;
             d.SecondsUntilDargonKill = 1.5f;
-            Add<BoxCollider2D>(Obj("KillPlane", -3, -3.5f, d.transform), k => { k.size = new Vector2(4, 1); k.isTrigger = true; k.enabled = false; });
+            Add<BoxCollider2D>(Obj("KillPlane", -3, -3.5f, d.transform), k => { k.size = new Vector2(4, 1); k.isTrigger = true; k.enabled = false; k.tag = "KillPlane"; });
         });
         var crash = Add<DeathCrashHandler>(Obj("CrashScreen", 0, 0), h =>
         {

@@ -5,7 +5,7 @@ using UnityEngine.Audio;
 
 /// <summary>
 /// Loads sounds from StreamingAssets as .wav and creates a new AudioSource component per play,
-/// removing non-looping ones once the clip length has passed.
+/// removing non-looping ones once the clip has played through.
 /// </summary>
 public class AudioManager : MonoBehaviour
     {
@@ -139,18 +139,23 @@ public class AudioManager : MonoBehaviour
     IEnumerator Play(AudioSource source)
         {
         // Waits for the clip to finish loading, since it may not be loaded yet when the source is
-        // created.
-        while (source.clip.loadState != AudioDataLoadState.Loaded)
+        // created; a clip that fails to load, or a source stopped meanwhile, ends the wait.
+        while (source != null && source.clip.loadState != AudioDataLoadState.Loaded)
             {
+            if (source.clip.loadState == AudioDataLoadState.Failed)
+                EndSource(source);
             yield return null;
             }
+        if (source == null)
+            yield break;
 
         source.Play();
         _audioSources.Add(source);
         if (!source.loop)
             {
             // Looping sounds are never timed out and stay until Stop is called with their source.
-            StartCoroutine(AudioTimeOut(source.clip.length, source));
+            // The clip plays for its length divided by the pitch.
+            StartCoroutine(AudioTimeOut(source.clip.length / Mathf.Abs(source.pitch), source));
             }
         }
 

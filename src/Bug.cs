@@ -40,6 +40,7 @@ public class Bug
         Type = bug.Type;
         Trait = bug.Trait;
         CurrentSettingValue = bug.CurrentSettingValue;
+        AcceptableFixValues = new List<int>(bug.AcceptableFixValues);
         
         RiskLevel = bug.RiskLevel;
         Damage = bug.Damage;

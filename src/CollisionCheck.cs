@@ -16,10 +16,12 @@ public class CollisionCheck : MonoBehaviour
     Vector3 _rayOrigin;
 
     Dictionary<string, Vector2> Collisions;
+    Dictionary<string, int> _contactCounts;
 
     public CollisionCheck()
     {
         Collisions = new Dictionary<string, Vector2>();
+        _contactCounts = new Dictionary<string, int>();
     }
 
     public bool CheckCollision(string tag, Vector2 dir)
@@ -46,6 +48,7 @@ public class CollisionCheck : MonoBehaviour
 
     private void ColEnter(string tag, Vector2 dir)
     {
+        _contactCounts[tag] = _contactCounts.TryGetValue(tag, out int count) ? count + 1 : 1;
         if (Collisions.ContainsKey(tag))
         {
             Collisions[tag] = dir;
@@ -70,11 +73,16 @@ public class CollisionCheck : MonoBehaviour
 
 
     /// <summary>
-    /// Leaving any collider with a tag clears the tag, even while another collider with the same
-    /// tag still touches.
+    /// The tag is cleared once no other collider with the same tag still touches.
     /// </summary>
     private void ColExit(string tag)
     {
+        if (_contactCounts.TryGetValue(tag, out int count) && count > 1)
+        {
+            _contactCounts[tag] = count - 1;
+            return;
+        }
+        _contactCounts.Remove(tag);
         if (Collisions.ContainsKey(tag))
         {
             Collisions.Remove(tag);
@@ -90,8 +98,8 @@ public class CollisionCheck : MonoBehaviour
     }
 
     /// <summary>
-    /// Only rays after the first hit take the red branch, so col stays null unless at least one
-    /// more ray follows that hit; a hit on the last ray in the list returns null.
+    /// Returns the first collider hit by a ray, other than MyCollider; rays after that hit are
+    /// drawn red.
     /// </summary>
     public Collider2D GetCollision(LayerMask layer, Vector2 dir)
     {
@@ -111,6 +119,7 @@ public class CollisionCheck : MonoBehaviour
                 _colliderHit = Physics2D.Raycast(_rayOrigin, dir, dist, layer).collider;
                 // Hits on MyCollider are ignored so the body does not detect itself.
                 checkBool = _colliderHit != null && _colliderHit != MyCollider;
+                if (checkBool) col = _colliderHit;
             }
             else
             {

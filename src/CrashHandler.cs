@@ -12,9 +12,13 @@ public class CrashHandler : MonoBehaviour
 
     void Start()
     {
-        // Never unsubscribed, so each instance adds another handler that stays after it is
-        // destroyed.
+        // Each instance adds a handler and removes it when destroyed.
         Application.logMessageReceived += OnLogException;
+    }
+
+    void OnDestroy()
+    {
+        Application.logMessageReceived -= OnLogException;
     }
 
     private static void OnLogException(string _message, string _stackTrace, LogType _logType)

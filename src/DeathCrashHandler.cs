@@ -83,7 +83,7 @@ public class DeathCrashHandler : MonoBehaviour
     {
         // Stops the helper's pending wait first, so it cannot act on the player during or after
         // the reset.
-        StopCoroutine(DargonAnimatorHelper.WaitUntilEnterCoroutine);
+        DargonAnimatorHelper.StopCoroutine(DargonAnimatorHelper.WaitUntilEnterCoroutine);
         yield return new WaitForSeconds(WaitTime);
         DargonAnimatorHelper.ResetDargon();
         PlayerTransform.position = _initialPlayerPosition;

@@ -34,6 +34,11 @@ public class InputController : MonoBehaviour
         InControl.InputManager.OnDeviceAttached += SetInputActions;
     }
 
+    private void OnDestroy()
+    {
+        InControl.InputManager.OnDeviceAttached -= SetInputActions;
+    }
+
     public int DeviceCount => InputManager.Devices.Count;
 
     /// <summary>
@@ -145,8 +150,13 @@ public class InputController : MonoBehaviour
             try
             {
                 var fileContents = File.ReadAllText(filePath);
-                // On any read or parse error, the defaults set above stay in use.
-                _defaultJSONActions = JsonUtility.FromJson<JSONPlayerActions>(fileContents);
+                // On any read or parse error, or a name missing from StringToKey, the defaults set
+                // above stay in use.
+                var actions = JsonUtility.FromJson<JSONPlayerActions>(fileContents);
+                foreach (var key in new[] { actions.P1Up, actions.P1Down, actions.P1Left, actions.P1Right, actions.P1Dash, actions.P1Jump,
+                             actions.P2Up, actions.P2Down, actions.P2Left, actions.P2Right, actions.P2Dash, actions.P2Jump })
+                    KeyCodeUtil.GetKey(key);
+                _defaultJSONActions = actions;
             }
             catch
             {
@@ -159,7 +169,7 @@ public class InputController : MonoBehaviour
             _defaultActions[i] = new PlayerActions();
 
             // Player 0 uses the P1 fields and every other index uses P2. Each name goes through
-            // KeyCodeUtil.GetKey, so a name missing from StringToKey throws here.
+            // KeyCodeUtil.GetKey, and every name was found there above.
             _defaultActions[i].Up.AddDefaultBinding(i == 0
                 ? KeyCodeUtil.GetKey(_defaultJSONActions.P1Up)
                 : KeyCodeUtil.GetKey(_defaultJSONActions.P2Up));

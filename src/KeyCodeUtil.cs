@@ -59,12 +59,12 @@ public static class KeyCodeUtil
         {"space", KeyCode.Space},
         {"spacebar", KeyCode.Space},
         {"!", KeyCode.Exclaim},
-        {"Quote", KeyCode.DoubleQuote},
+        {"quote", KeyCode.Quote},
 
         {"#", KeyCode.Hash},
         {"$", KeyCode.Dollar},
         {"&", KeyCode.Ampersand},
-        {"\"", KeyCode.Quote},
+        {"\"", KeyCode.DoubleQuote},
         {"(", KeyCode.LeftParen},
 
         {")", KeyCode.RightParen},

@@ -89,7 +89,7 @@ public class MenuController : MonoBehaviour
             SelectOption();
         }
 
-        if (Input.GetButton("Cancel") || GetButtonDown("Cancel"))
+        if (Input.GetButtonDown("Cancel") || GetButtonDown("Cancel"))
         {
             if (FieldActive)
             {

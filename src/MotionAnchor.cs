@@ -17,7 +17,7 @@ public class MotionAnchor : MonoBehaviour
 
     public bool MoveFree;
 
-    private void Update() {
+    private void FixedUpdate() {
         InheritVelocity();
         EnforceRadius();
     }
@@ -45,8 +45,8 @@ public class MotionAnchor : MonoBehaviour
     }
 
     void InheritVelocity(){
-        // Added every rendered frame, so the total gained depends on the frame rate.
-        MyRigidbody.velocity += Anchor.velocity * VelocityInheritance;
+        // Moves with that share of the anchor's velocity each physics step, without adding to its own.
+        MyRigidbody.position += Anchor.velocity * VelocityInheritance * Time.deltaTime;
     }
 
     private void OnDrawGizmosSelected() {

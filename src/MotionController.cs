@@ -878,8 +878,11 @@ public class MotionController : MonoBehaviour, IBumpable
 
     private void OnTriggerEnter2D(Collider2D collision)
     {
-        // Entering any trigger kills the fighter, whatever its tag.
-        DeathCrashHandler.Die();
+        // Only the dragon's kill plane kills; the penalty box and other triggers do not.
+        if (collision.gameObject.tag == "KillPlane")
+        {
+            DeathCrashHandler.Die();
+        }
     }
 
     private void OnTriggerExit2D(Collider2D collision)

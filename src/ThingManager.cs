@@ -158,9 +158,9 @@ public class ThingManager : MonoBehaviour
         switch (trait)
         {
             case EThingTrait.Speed:
-                // Maps the value to an interval that the drop routine then clamps to at least 3 s;
-                // for example 5 gives 0, which becomes 3 s.
-                adjust = 1f - (adjust / 5f);
+                // Maps the value to an interval that the drop routine then clamps to 3..10 s; a
+                // higher speed drops more often, for example 5 gives 5 s and 8 gives 3 s.
+                adjust = 10f - adjust;
                 DropSomeThings(type, adjust);
                 break;
             default:

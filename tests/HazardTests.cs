@@ -51,12 +51,14 @@ public class HazardTests : GameTest
     }
 
     [Fact]
-    public void ResetsInARowLeadToOneEntranceAndAResetEndsAPendingFire()
+    public void ACrashHoldsTheDragonBackResetsInARowLeadToOneEntranceAndAResetEndsAPendingFire()
     {
         LoadAlone();
         var dragon = Find<DargonAnimatorHelper>();
+        Run(9.5f);
         Tap(KeyCode.O);
         Run(0.5f);
+        Assert.Null(dragon.DargonAnimator.lastTrigger);
         Tap(KeyCode.P);
         Run(11.7f);
         Assert.Equal("Enter", dragon.DargonAnimator.lastTrigger);

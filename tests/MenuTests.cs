@@ -9,7 +9,7 @@ public class MenuTests : GameTest
     static float Alpha(string menu) => Find<CanvasGroup>(menu).alpha;
 
     [Fact]
-    public void PointerSkipsUnavailableWrapsAndSelects()
+    public void PointerSkipsUnavailableWrapsAndSelectsAndAHeldCancelActsOnce()
     {
         Load();
         Run(0.1f);
@@ -29,6 +29,13 @@ public class MenuTests : GameTest
         Assert.Equal(0, Alpha("Menu"));
         Assert.Equal(1, Alpha("DoorMenu"));
         Assert.Equal("Open Door", Pointed("DoorMenu"));
+        Tap(KeyCode.DownArrow);
+        var doorMenu = Find<MenuController>("DoorMenu");
+        doorMenu.FieldActive = true;
+        Hold(KeyCode.Escape, 0.2f);
+        Engine.Step();
+        Assert.Equal(2, Count("sound: Sounds/menu_select"));
+        doorMenu.FieldActive = false;
         Tap(KeyCode.Escape);
         Run(0.1f);
         Assert.Equal(1, Alpha("Menu"));

@@ -76,7 +76,8 @@ public class MetaGameTests : GameTest
         Assert.InRange(Find<Slider>("BugFixProgress").value, 30, 70);
         Run(1.6f);
         Assert.Contains(right, _queue.CompletedBugs);
-        Assert.Contains(BugCreator.Instance.BugPool, b => b != right && b.Type == right.Type && b.Trait == EThingTrait.Size);
+        Assert.Contains(BugCreator.Instance.BugPool, b => b != right && b.Type == right.Type && b.Trait == EThingTrait.Size
+            && b.AcceptableFixValues.SequenceEqual(right.AcceptableFixValues));
         Assert.Equal("Waiting for new build!", Text("BugFixStatus"));
         Assert.Equal(Mathf.Lerp(0.25f, 1.5f, Mathf.InverseLerp(1, 10, right.CurrentSettingValue)), thing.transform.localScale.x, 3);
         Assert.Equal(100, _interface.DamageBar.Slider.value);

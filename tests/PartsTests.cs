@@ -101,7 +101,7 @@ public class PartsTests : GameTest
     }
 
     [Fact]
-    public void LeavingThePenaltyBoxFreesTheFighter()
+    public void EnteringThePenaltyBoxIsNoDeathAndLeavingItFreesTheFighter()
     {
         LoadAlone();
         _player.ChangeStates(EPlayerState.Standby);
@@ -109,6 +109,7 @@ public class PartsTests : GameTest
         _player.transform.position = new Vector3(-8, -3.5f, 0);
         Run(0.1f);
         Assert.DoesNotContain("sound: Sounds/whistle", Output.ToString());
+        Assert.DoesNotContain("sound: Sounds/die", Output.ToString());
         _player.transform.position = new Vector3(-3, -3.5f, 0);
         Run(0.1f);
         Assert.Contains("sound: Sounds/whistle", Output.ToString());
@@ -153,19 +154,27 @@ public class PartsTests : GameTest
     }
 
     [Fact]
-    public void MotionAnchorPullsItsBodyBack()
+    public void MotionAnchorPullsItsBodyBackOnceAStepAndMovesItWithAShareOfTheAnchor()
     {
         LoadAlone();
         var anchor = Find<MotionAnchor>();
-        anchor.MyRigidbody.velocity = Vector2.zero;
-        anchor.transform.position = new Vector3(3, -3.5f, 0);
-        Run(0.05f);
-        Assert.True(anchor.MyRigidbody.velocity.x < 0);
+        var body = anchor.MyRigidbody;
+        body.velocity = Vector2.zero;
+        body.position = new Vector2(3, anchor.Anchor.position.y);
+        for (int i = 0; i < 12; i++)
+        {
+            float pull = anchor.AnchorForce * Vector3.Distance(body.position, anchor.Anchor.position) / anchor.Radius * Time.fixedDeltaTime;
+            float before = body.velocity.x;
+            Engine.Step();
+            Assert.InRange(body.velocity.x - before, -pull * 1.01f, 0);
+        }
+        Assert.True(body.velocity.x < 0);
         anchor.MoveFree = true;
-        Run(0.05f);
-        anchor.MyRigidbody.velocity = Vector2.zero;
-        Run(0.05f);
-        Assert.Equal(Vector2.zero, anchor.MyRigidbody.velocity);
+        body.velocity = Vector2.zero;
+        float start = body.position.x, anchorStart = anchor.Anchor.position.x;
+        Hold(KeyCode.D, 1);
+        Assert.Equal(Vector2.zero, body.velocity);
+        Assert.InRange(body.position.x - start, 0.09f * (anchor.Anchor.position.x - anchorStart), 0.11f * (anchor.Anchor.position.x - anchorStart));
     }
 
     [Fact]
@@ -182,7 +191,7 @@ public class PartsTests : GameTest
     }
 
     [Fact]
-    public void CollisionCheckKnowsContactSidesAndRays()
+    public void CollisionCheckKnowsContactSidesTagsLeftByEveryColliderAndRays()
     {
         LoadAlone();
         var check = _player.CollisionCheck;
@@ -193,6 +202,22 @@ public class PartsTests : GameTest
         Assert.True(check.CheckCollision("Spike", Vector2.left));
         Hold(KeyCode.D, 0.3f);
         Assert.False(check.CheckCollision("Spike"));
+
+        Run(0.5f);
+        var dropper = Find<ThingManager>().ThingDropper;
+        var left = dropper.DropThing(EThingType.Flower);
+        var right = dropper.DropThing(EThingType.Flower);
+        left.transform.position = _player.transform.position + new Vector3(-0.9f, -0.1f, 0);
+        right.transform.position = _player.transform.position + new Vector3(0.9f, -0.1f, 0);
+        Run(0.1f);
+        Object.Destroy(left.gameObject);
+        Run(0.1f);
+        Assert.True(check.CheckCollision("Thing"));
+        Object.Destroy(right.gameObject);
+        Run(0.1f);
+        Assert.False(check.CheckCollision("Thing"));
+        check.RaysByOffset = new[] { new Vector2(0.35f, -0.55f) };
+        Assert.Equal("Ground", check.GetCollision(-1, Vector2.down).tag);
         _player.transform.position = new Vector3(0, 2, 0);
         Assert.False(check.CheckCollision(-1, Vector2.down));
     }

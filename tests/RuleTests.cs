@@ -46,7 +46,7 @@ public class RuleTests : GameTest
         Assert.Equal(Key.Space, KeyCodeUtil.GetKey("SPACE"));
         Assert.Equal(Key.Quote, KeyCodeUtil.GetKey("Quote"));
         Assert.Equal(KeyCode.Q, KeyCodeUtil.GetKeyCode("Q"));
-        Assert.Throws<KeyNotFoundException>(() => KeyCodeUtil.GetKeyCode("Quote"));
+        Assert.Equal(KeyCode.Quote, KeyCodeUtil.GetKeyCode("Quote"));
         Assert.Throws<KeyNotFoundException>(() => KeyCodeUtil.GetKey("enter"));
         Assert.Throws<NullReferenceException>(() => KeyCodeUtil.GetKey(null));
     }

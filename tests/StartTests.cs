@@ -21,6 +21,7 @@ public class StartTests : GameTest
     [Theory]
     [InlineData("{\"P1Right\": \"l\"}", KeyCode.L)]
     [InlineData("{\"P1Right\": ", KeyCode.D)]
+    [InlineData("{\"P1Right\": \"enter\"}", KeyCode.D)]
     public void KeyboardBindingsBesideTheDataFolderRemapKeys(string bindings, KeyCode right)
     {
         string folder = Directory.CreateTempSubdirectory().FullName;

@@ -8,13 +8,13 @@ public class ThingTests : GameTest
 
     void LoadQuiet()
     {
-        Load();
+        LoadAlone();
         _manager = Find<ThingManager>();
         Engine.Step();
     }
 
     [Fact]
-    public void SpeedStartsADropLoopAndThingsAreCleanedUp()
+    public void SpeedSetsTheDropIntervalAndThingsAreCleanedUp()
     {
         LoadQuiet();
         _manager.AdjustTrait(EThingType.Sheep, EThingTrait.Speed, 5);
@@ -24,9 +24,11 @@ public class ThingTests : GameTest
         Assert.True(sheep.transform.position.y > 5);
         Assert.Equal(-4f, flower.transform.position.y);
         Run(3.1f);
-        Assert.Equal(2, _manager.Things.OfType<SheepThing>().Count());
+        Assert.Single(_manager.Things.OfType<SheepThing>());
         Assert.Equal(-3.6f, flower.transform.position.y, 1);
-        Run(7);
+        Run(2);
+        Assert.Equal(2, _manager.Things.OfType<SheepThing>().Count());
+        Run(5);
         Assert.True(sheep == null);
         Assert.True(flower == null);
         Assert.NotNull(Find<DestroyOnTimer>("DestroyFX(Clone)"));
