@@ -143,7 +143,10 @@ public class AudioManager : MonoBehaviour
         while (source != null && source.clip.loadState != AudioDataLoadState.Loaded)
             {
             if (source.clip.loadState == AudioDataLoadState.Failed)
+                {
                 EndSource(source);
+                yield break;
+                }
             yield return null;
             }
         if (source == null)

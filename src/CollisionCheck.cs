@@ -124,7 +124,6 @@ public class CollisionCheck : MonoBehaviour
             else
             {
                 _rayColor = Color.red;
-                col = _colliderHit;
 
 
             }

@@ -173,8 +173,9 @@ public class PartsTests : GameTest
         body.velocity = Vector2.zero;
         float start = body.position.x, anchorStart = anchor.Anchor.position.x;
         Hold(KeyCode.D, 1);
+        float anchorMoved = anchor.Anchor.position.x - anchorStart;
         Assert.Equal(Vector2.zero, body.velocity);
-        Assert.InRange(body.position.x - start, 0.09f * (anchor.Anchor.position.x - anchorStart), 0.11f * (anchor.Anchor.position.x - anchorStart));
+        Assert.InRange(body.position.x - start, 0.09f * anchorMoved, 0.11f * anchorMoved);
     }
 
     [Fact]
