@@ -95,8 +95,8 @@ public class Bug
         List<int> newVals = new List<int>();
         // Higher risk leaves fewer acceptable values: risk 1 gives five, risk 5 gives one;
         // duplicates can reduce the distinct count further.
-        int valuesToRemove = 6 - RiskLevel;
-        for (int i = 0; i < valuesToRemove; i++)
+        int valuesToAdd = 6 - RiskLevel;
+        for (int i = 0; i < valuesToAdd; i++)
             {
             newVals.Add(Random.Range(1, 11));
             }

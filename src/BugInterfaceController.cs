@@ -166,12 +166,12 @@ public class BugInterfaceController : MonoBehaviour
             }
         }
 
-    public string CreateGameName(Bug mostDiffcultBug)
+    public string CreateGameName(Bug mostDifficultBug)
         {
         // Without a completed bug a random enum value is used; the ranges assume at least five
         // types and four traits.
-        EThingType type = mostDiffcultBug != null ? (EThingType)(int)mostDiffcultBug.Type : (EThingType)Random.Range(0, 5);
-        EThingTrait trait = mostDiffcultBug != null ? (EThingTrait)(int)mostDiffcultBug.Trait : (EThingTrait)Random.Range(0, 4);
+        EThingType type = mostDifficultBug != null ? (EThingType)(int)mostDifficultBug.Type : (EThingType)Random.Range(0, 5);
+        EThingTrait trait = mostDifficultBug != null ? (EThingTrait)(int)mostDifficultBug.Trait : (EThingTrait)Random.Range(0, 4);
 
         int gameNameFormat = Random.Range(0, GameNameFormats.Count);
 

@@ -106,20 +106,20 @@ public class CollisionCheck : MonoBehaviour
         Collider2D col = null;
 
 
-        Vector3 t = transform.position;
-        bool checkBool = false;
+        Vector3 position = transform.position;
+        bool hitFound = false;
 
 
         foreach (Vector2 ray in RaysByOffset)
         {
-            if (!checkBool)
+            if (!hitFound)
             {
                 _rayColor = Color.green;
-                _rayOrigin = new Vector3(t.x + ray.x, t.y + ray.y, t.z);
+                _rayOrigin = new Vector3(position.x + ray.x, position.y + ray.y, position.z);
                 _colliderHit = Physics2D.Raycast(_rayOrigin, dir, dist, layer).collider;
                 // Hits on MyCollider are ignored so the body does not detect itself.
-                checkBool = _colliderHit != null && _colliderHit != MyCollider;
-                if (checkBool) col = _colliderHit;
+                hitFound = _colliderHit != null && _colliderHit != MyCollider;
+                if (hitFound) col = _colliderHit;
             }
             else
             {

@@ -39,12 +39,12 @@ public class CoroutineHandler : MonoBehaviour
         return cor;
     }
 
-    public void StopRoutine(string routine)
+    public void StopRoutine(string tag)
     {
-        if (_corDictionary.ContainsKey(routine))
+        if (_corDictionary.ContainsKey(tag))
         {
-            StopRoutine(_corDictionary[routine]);
-            _corDictionary.Remove(routine);
+            StopRoutine(_corDictionary[tag]);
+            _corDictionary.Remove(tag);
         }
     }
 

@@ -21,9 +21,9 @@ public class CrashHandler : MonoBehaviour
         Application.logMessageReceived -= OnLogException;
     }
 
-    private static void OnLogException(string _message, string _stackTrace, LogType _logType)
+    private static void OnLogException(string message, string stackTrace, LogType logType)
     {
-        if (_logType == LogType.Exception)
+        if (logType == LogType.Exception)
         {
             if (Application.isEditor)
             {

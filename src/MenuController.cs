@@ -286,13 +286,13 @@ public class MenuController : MonoBehaviour
     {
         // Only a control that changed this frame counts, so a button held from earlier reports no
         // press.
-        return _inputActions(player)[input].FirstOrDefault(x => x.HasChanged);
+        return InputActions(player)[input].FirstOrDefault(x => x.HasChanged);
     }
 
     private InputControl GetInputAxis(string input, int player)
     {
         // Falls back to the stick control when nothing is pressed, so a value is always returned.
-        return _inputActions(player)[input].FirstOrDefault(x => x.IsPressed) ?? _inputActions(player)[input][0];
+        return InputActions(player)[input].FirstOrDefault(x => x.IsPressed) ?? InputActions(player)[input][0];
     }
 
     PlayerActions DefaultActions(int player)
@@ -300,6 +300,6 @@ public class MenuController : MonoBehaviour
         return InputController.Instance.GetDefaultAction(player);
     }
 
-    private Dictionary<string, InputControl[]> _inputActions(int player) =>
+    private Dictionary<string, InputControl[]> InputActions(int player) =>
         InputController.Instance.GetInputActions(player);
 }

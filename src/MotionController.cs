@@ -39,7 +39,7 @@ public class MotionController : MonoBehaviour, IBumpable
 
     public EPlayer Player;
 
-    private Rigidbody2D _rigidyBody;
+    private Rigidbody2D _rigidbody;
     public Collider2D Collider;
     /// <summary>
     /// Overwritten in Initialize with the rigidbody's own gravity scale, so this value only applies
@@ -50,7 +50,7 @@ public class MotionController : MonoBehaviour, IBumpable
     {
         get
         {
-            return _rigidyBody;
+            return _rigidbody;
         }
     }
 
@@ -62,17 +62,17 @@ public class MotionController : MonoBehaviour, IBumpable
     {
         get
         {
-            if (_rigidyBody != null)
+            if (_rigidbody != null)
             {
-                return _rigidyBody.velocity;
+                return _rigidbody.velocity;
             }
             return Vector2.zero;
         }
         set
         {
-            if(_rigidyBody != null)
+            if(_rigidbody != null)
             {
-                _rigidyBody.velocity = value;
+                _rigidbody.velocity = value;
             }
         }
     }
@@ -162,9 +162,9 @@ public class MotionController : MonoBehaviour, IBumpable
     {
         DeathCrashHandler = FindObjectOfType<DeathCrashHandler>();
 
-        _rigidyBody = GetComponent<Rigidbody2D>();
+        _rigidbody = GetComponent<Rigidbody2D>();
         Collider = GetComponent<Collider2D>();
-        _defaultGravity = _rigidyBody.gravityScale;
+        _defaultGravity = _rigidbody.gravityScale;
 
         _defaultRight = defaultRight;
         SetJoystick(player);
@@ -228,7 +228,7 @@ public class MotionController : MonoBehaviour, IBumpable
     {
         // Freezing position while waiting to spawn keeps the fighter still even if gravity or a
         // hit acts on it.
-        _rigidyBody.constraints = RigidbodyConstraints2D.FreezePosition;
+        _rigidbody.constraints = RigidbodyConstraints2D.FreezePosition;
         ChangeStates(EPlayerState.Standby);
     }
 
@@ -236,8 +236,8 @@ public class MotionController : MonoBehaviour, IBumpable
     {
         // The second assignment replaces the first, leaving only rotation frozen and position
         // free.
-        _rigidyBody.constraints = RigidbodyConstraints2D.None;
-        _rigidyBody.constraints = RigidbodyConstraints2D.FreezeRotation;
+        _rigidbody.constraints = RigidbodyConstraints2D.None;
+        _rigidbody.constraints = RigidbodyConstraints2D.FreezeRotation;
     }
 
     private void InitializePlayerStates()
@@ -580,9 +580,9 @@ public class MotionController : MonoBehaviour, IBumpable
 
         DashTrail.DisableTrail();
         Rumble(Stats.BumpRumble);
-        GameObject _bumpFX = Instantiate(BumpFX);
+        GameObject bumpFX = Instantiate(BumpFX);
         Vector3 midPoint = Vector3.Lerp(transform.position, otherBody.transform.position, 0.5f);
-        _bumpFX.transform.position = midPoint;
+        bumpFX.transform.position = midPoint;
 
         float bumpDirX = otherBody.transform.position.x - transform.position.x;
         // A grounded bump stays horizontal; an airborne one carries the bumper's vertical speed.
@@ -639,17 +639,17 @@ public class MotionController : MonoBehaviour, IBumpable
     {
         yield return new WaitForEndOfFrame();
 
-        float _force = force;
+        float bumpForce = force;
 
         // Upward bumps are scaled by BumpUpForceMultiplier.
         if (dirY > 0)
         {
-            _force *= Stats.BumpUpForceMultiplier;
+            bumpForce *= Stats.BumpUpForceMultiplier;
         }
 
         Vector2 dir = new Vector2(dirX, dirY);
 
-        other.Bumped(dir, FacingRight, _force, Stats.BumpedDuration, Stats.StunDuration);
+        other.Bumped(dir, FacingRight, bumpForce, Stats.BumpedDuration, Stats.StunDuration);
 
         _colliding = false;
     }
@@ -748,7 +748,7 @@ public class MotionController : MonoBehaviour, IBumpable
 
     void SetGravity(float gravity)
     {
-        _rigidyBody.gravityScale = gravity;
+        _rigidbody.gravityScale = gravity;
     }
 
     /// <summary>
@@ -827,7 +827,7 @@ public class MotionController : MonoBehaviour, IBumpable
             return;
         }
 
-        GameObject OtherBody = collision.gameObject;
+        GameObject otherBody = collision.gameObject;
 
         switch (tag)
         {
@@ -835,7 +835,7 @@ public class MotionController : MonoBehaviour, IBumpable
                 GroundEnter(velocity);
                 break;
             case "Thing":
-                BodyEnter(OtherBody);
+                BodyEnter(otherBody);
                 break;
             case "Spike":
                 PlayerController.DecrementHealth();

@@ -63,39 +63,39 @@ public static class MotionUtil
     /// <summary>
     /// Keeps only the sign: -3 gives -1, 0 stays 0.
     /// </summary>
-    static float Normalize(float var){
-        if (var < 0.0f)
+    static float Normalize(float value){
+        if (value < 0.0f)
         {
-            var = -1.0f;
+            value = -1.0f;
         }
-        else if (var > 0.0f)
+        else if (value > 0.0f)
         {
-            var = 1.0f;
+            value = 1.0f;
         }
 
-        return var;
+        return value;
     }
 
-    static float NormalizeDiagonal(float var){
-        if(var < 0.0f)
+    static float NormalizeDiagonal(float value){
+        if(value < 0.0f)
         {
-            var = -NormalizedDiagonal;
-        }else if(var > 0.0f){
-            var = NormalizedDiagonal;
+            value = -NormalizedDiagonal;
+        }else if(value > 0.0f){
+            value = NormalizedDiagonal;
         }
 
-        return var;
+        return value;
     }
 
-    static float NormalizeDiagonalX(float var){
-        if(var < 0.0f)
+    static float NormalizeDiagonalX(float value){
+        if(value < 0.0f)
         {
-            var = -0.5f;
-        }else if(var > 0.0f){
-            var = 0.5f;
+            value = -0.5f;
+        }else if(value > 0.0f){
+            value = 0.5f;
         }
 
-        return var;
+        return value;
     }
 
     

@@ -147,19 +147,19 @@ public class PlayerState
 
     private InputControl GetInput(string input)
     {
-        return _inputActions[input].FirstOrDefault(x => x.HasChanged);
+        return InputActions[input].FirstOrDefault(x => x.HasChanged);
     }
 
     private InputControl GetInputAxis(string input)
     {
         // Prefers a control that is pressed, otherwise falls back to the first one, so the name
         // must map to at least one control.
-        return _inputActions[input].FirstOrDefault(x => x.IsPressed) ?? _inputActions[input][0];
+        return InputActions[input].FirstOrDefault(x => x.IsPressed) ?? InputActions[input][0];
     }
 
     private PlayerActions DefaultActions => InputController.Instance.GetDefaultAction((int) MotionController.Player);
 
-    private Dictionary<string, InputControl[]> _inputActions => 
+    private Dictionary<string, InputControl[]> InputActions => 
         InputController.Instance.GetInputActions((int) MotionController.Player);
 
     #endregion

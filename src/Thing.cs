@@ -33,7 +33,7 @@ public class Thing : MonoBehaviour, IBumpable
     
     #region Monobehaviours
     
-    private Rigidbody2D _rigidyBody;
+    private Rigidbody2D _rigidbody;
 
     private Vector2 ScaleRange = new Vector2(0.25f, 1.5f);
     private string thingTagString = "Thing";
@@ -44,7 +44,7 @@ public class Thing : MonoBehaviour, IBumpable
     /// </summary>
     public void Reset()
     {
-        _rigidyBody = GetComponent<Rigidbody2D>();
+        _rigidbody = GetComponent<Rigidbody2D>();
         tag = thingTagString;
         Renderer = GetComponent<SpriteRenderer>();
 
@@ -54,7 +54,7 @@ public class Thing : MonoBehaviour, IBumpable
 
     public void Awake()
     {
-        _rigidyBody = GetComponent<Rigidbody2D>();
+        _rigidbody = GetComponent<Rigidbody2D>();
         tag = thingTagString;
         Renderer = GetComponent<SpriteRenderer>();
 
@@ -69,18 +69,18 @@ public class Thing : MonoBehaviour, IBumpable
     {
         get
         {
-            if (_rigidyBody != null)
+            if (_rigidbody != null)
             {
-                return _rigidyBody.velocity;
+                return _rigidbody.velocity;
             }
 
             return Vector2.zero;
         }
         set
         {
-            if (_rigidyBody != null)
+            if (_rigidbody != null)
             {
-                _rigidyBody.velocity = value;
+                _rigidbody.velocity = value;
             }
         }
     }

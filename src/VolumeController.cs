@@ -28,7 +28,7 @@ public class VolumeController : MonoBehaviour
         // Volume is kept in the range 0 to 1.
         _volume = Mathf.Clamp(volume, _minVolume, _maxVolume);
 
-        foreach (var button in AudioMixers)
+        foreach (var mixer in AudioMixers)
         {
         }
     }
