@@ -52,14 +52,11 @@ public class AudioManager : MonoBehaviour
 
     public void Play(SoundScriptable sound, out AudioSource audioSource, float pitchModifier = 0)
         {
-        AudioSource ausource;
-        Play(GetSoundInfo(sound),out ausource, pitchModifier);
-        audioSource = ausource;
+        Play(GetSoundInfo(sound), out audioSource, pitchModifier);
         }
 
     SoundInfo GetSoundInfo(SoundScriptable sound)
         {
-        SoundInfo info = new SoundInfo();
         // Loads the sound on first use, so sounds not in DefaultSoundsToLoad still play, at the
         // cost of a load on that call.
         AddSound(sound);

@@ -52,7 +52,7 @@ public class BodyCheck : MonoBehaviour
     {
         MotionController body = null;
 
-        Hits = Physics2D.BoxCastAll((Vector2)transform.position + Box.center, Box.size, transform.eulerAngles.z, Direction, Distance, (int)mask);
+        Hits = Physics2D.BoxCastAll((Vector2)transform.position + Box.center, Box.size, transform.eulerAngles.z, Direction, Distance, mask);
 
         foreach (RaycastHit2D hit in Hits)
         {

@@ -170,8 +170,8 @@ public class BugInterfaceController : MonoBehaviour
         {
         // Without a completed bug a random enum value is used; the ranges assume at least five
         // types and four traits.
-        EThingType type = mostDifficultBug != null ? (EThingType)(int)mostDifficultBug.Type : (EThingType)Random.Range(0, 5);
-        EThingTrait trait = mostDifficultBug != null ? (EThingTrait)(int)mostDifficultBug.Trait : (EThingTrait)Random.Range(0, 4);
+        EThingType type = mostDifficultBug != null ? mostDifficultBug.Type : (EThingType)Random.Range(0, 5);
+        EThingTrait trait = mostDifficultBug != null ? mostDifficultBug.Trait : (EThingTrait)Random.Range(0, 4);
 
         int gameNameFormat = Random.Range(0, GameNameFormats.Count);
 
