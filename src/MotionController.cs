@@ -982,8 +982,8 @@ public class MotionController : MonoBehaviour, IBumpable
         {
             float newVelocity = Velocity.x;
             // On landing after a knockback, horizontal speed is changed by the impact's vertical
-            // relative speed times 0.7071 and vertical speed is zeroed.
-            float slow = (velocity.y * 0.7071f);
+            // relative speed times MotionUtil.NormalizedDiagonal and vertical speed is zeroed.
+            float slow = (velocity.y * MotionUtil.NormalizedDiagonal);
 
             if(newVelocity > 0)
             {

@@ -90,9 +90,9 @@ public static class MotionUtil
     static float NormalizeDiagonalX(float value){
         if(value < 0.0f)
         {
-            value = -0.5f;
+            value = -NormalizedUpwardsVerticalDiagonal;
         }else if(value > 0.0f){
-            value = 0.5f;
+            value = NormalizedUpwardsVerticalDiagonal;
         }
 
         return value;
