@@ -15,7 +15,7 @@ public class BugQueueManager : MonoBehaviour
     public List<Bug> IncomingBugs;
     public List<Bug> CompletedBugs;
 
-    public Coroutine _generationRoutine;
+    public Coroutine GenerationRoutine;
     public float Damage = 100f;
 
     int _originalValue;

@@ -58,7 +58,7 @@ public class InputController : MonoBehaviour
         }
     }
 
-    void SetInputActions(InputDevice d)
+    void SetInputActions(InputDevice attachedDevice)
     {
         // A slot with no device keeps its previous map, or stays null if none was ever built.
         // GetInputActions can therefore return null.
